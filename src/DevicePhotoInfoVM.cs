@@ -9,7 +9,6 @@ using Evvinor.Interface.Multimedia;
 using Evvinor.Interface.Multimedia.Metadata;
 using Evvinor.MVVM;
 using Evvinor.Interface.Device;
-using Evvinor.Interface.Quota;
 using Evvinor.Locale.Resources;
 using Evvinor.Plugin.DevicePhoto.Popup;
 using Evvinor.Interface.Framework;

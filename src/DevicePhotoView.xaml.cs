@@ -1079,6 +1079,8 @@ namespace Evvinor.Plugin.DevicePhoto
 				{
 					slider.Value = center;
 				}
+
+				this.Resources["PhotoTileSize"] = 48 + slider.Value * 2;
 			}
 		}
 
@@ -1383,30 +1385,35 @@ namespace Evvinor.Plugin.DevicePhoto
 			this.InitialRadioBtn();
 			this.ui_rdb_Total.IsChecked = true;
 			this.th_ui_rdb_Total.IsChecked = true;
+			this.UseViewEMemoryType = Evvinor.Plugin.DeviceCommonLib.EMemoryType.Total;
 		}
 		private void ui_rdb_Internal_Click(object sender, RoutedEventArgs e)
 		{
 			this.InitialRadioBtn();
 			this.ui_rdb_Internal.IsChecked = true;
 			this.th_ui_rdb_Internal.IsChecked = true;
+			this.UseViewEMemoryType = Evvinor.Plugin.DeviceCommonLib.EMemoryType.Internal;
 		}
 		private void ui_rdb_Internal_2_Click(object sender, RoutedEventArgs e)
 		{
 			this.InitialRadioBtn();
 			this.ui_rdb_Internal_2.IsChecked = true;
 			this.th_ui_rdb_Internal_2.IsChecked = true;
+			this.UseViewEMemoryType = Evvinor.Plugin.DeviceCommonLib.EMemoryType.Internal_2;
 		}
 		private void ui_rdb_Internal_3_Click(object sender, RoutedEventArgs e)
 		{
 			this.InitialRadioBtn();
 			this.ui_rdb_Internal_3.IsChecked = true;
 			this.th_ui_rdb_Internal_3.IsChecked = true;
+			this.UseViewEMemoryType = Evvinor.Plugin.DeviceCommonLib.EMemoryType.Internal_3;
 		}
 		private void ui_rdb_external_1_Click(object sender, RoutedEventArgs e)
 		{
 			this.InitialRadioBtn();
 			this.ui_rdb_external_1.IsChecked = true;
 			this.th_ui_rdb_external_1.IsChecked = true;
+			this.UseViewEMemoryType = Evvinor.Plugin.DeviceCommonLib.EMemoryType.External_1;
 		}
 		private void InitialRadioBtn()
 		{

@@ -355,6 +355,17 @@ namespace Evvinor.Plugin.DevicePhoto
 				RemoveImageViewColumn();
 			}
 		}
+		// A double click on a photo opens it.
+		private void ui_listview_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		{
+			DevicePhotoVM viewModel = this.DataContext as DevicePhotoVM;
+			if (viewModel != null && ItemsControl.ContainerFromElement(ui_listview, e.OriginalSource as DependencyObject) != null
+				&& viewModel.OpenCommand.CanExecute(ui_listview.SelectedItems))
+			{
+				viewModel.OpenCommand.Execute(ui_listview.SelectedItems);
+			}
+		}
+
 		// 초기 Header 생성
 		private void InitColumn()
 		{

@@ -18,10 +18,12 @@ namespace Evvinor.Plugin.DevicePhoto.Tests
             Storages = Enumerable.Range(1, storageCount)
                 .Select(i => Directory.CreateDirectory(Path.Combine(Root, "storage" + i)).FullName)
                 .ToArray();
+            Plugin = new DevicePhotoPlugin(new PluginHost());
         }
 
         public string Root { get; private set; }
         public string[] Storages { get; private set; }
+        public DevicePhotoPlugin Plugin { get; private set; }
 
         /// <summary>Copies a file of tests/data into the folder, under the name given.</summary>
         public string Put(string dataFile, string folder, string name)
@@ -34,7 +36,7 @@ namespace Evvinor.Plugin.DevicePhoto.Tests
 
         public DevicePhotoVM Connect(ConnectionMode connectionMode)
         {
-            return new DevicePhotoVM(new DevicePhotoPlugin(new PluginHost()), connectionMode, Storages);
+            return new DevicePhotoVM(Plugin, connectionMode, Storages);
         }
 
         public void Dispose()

@@ -12,14 +12,13 @@ namespace Evvinor.Plugin.DevicePhoto.Tests
     {
         private static DevicePhotoInfoVM Information(DeviceFolders device, ConnectionMode mode, Action<DataRowView> change)
         {
-            DevicePhotoPlugin plugin = new DevicePhotoPlugin(new Interface.Framework.PluginHost());
-            DevicePhotoVM vm = new DevicePhotoVM(plugin, mode, device.Storages);
+            DevicePhotoVM vm = device.Connect(mode);
             IList selected = vm.ItemsTable.DefaultView.Cast<DataRowView>().ToList();
             if (change != null)
             {
                 change((DataRowView)selected[0]);
             }
-            return new DevicePhotoInfoVM(plugin, vm.ItemsTable, selected, vm.getConMode());
+            return new DevicePhotoInfoVM(device.Plugin, vm.ItemsTable, selected, vm.getConMode());
         }
 
         [Fact]

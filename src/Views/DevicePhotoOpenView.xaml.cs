@@ -111,6 +111,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         /// </summary>
         private void SlidePhotoList_SizeChanged(object sender, SizeChangedEventArgs e)
         {
+            if (!bloadImage) return;
             CalcImageInitialize();
             DevicePhotoOpenViewVM model = this.DataContext as DevicePhotoOpenViewVM;
             if (model != null)

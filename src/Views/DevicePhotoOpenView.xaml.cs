@@ -52,6 +52,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         /// </summary>
         private void DevicePhotoOpenView_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= new RoutedEventHandler(DevicePhotoOpenView_Loaded);
 
             ControlTemplate templete = this.SlidePhotoList.Template;
             object listScorll = templete.FindName("ui_sliderPoint", this.SlidePhotoList) as object;

@@ -1281,7 +1281,7 @@ namespace Evvinor.Plugin.DevicePhoto
 				ui_rdbList.IsChecked = false;
 
 				GroupStyle groupingStyle = this.FindResource("groupStyle_Thumbnail") as GroupStyle;
-				if (groupingStyle != null)
+				if (groupingStyle != null && !ui_listview.GroupStyle.Contains(groupingStyle))
 				{
 					ui_listview.GroupStyle.Add(groupingStyle);
 

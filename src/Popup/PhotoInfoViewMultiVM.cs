@@ -26,8 +26,8 @@ namespace Evvinor.Plugin.DevicePhoto.Popup
 
             foreach (DataRowView data in ilistData)
             {
-                temp_type = GetFileType(data);
-                if (itemtype.IndexOf(temp_type) == -1)
+                temp_type = GetFileType(data).ToUpperInvariant();
+                if ((", " + itemtype).IndexOf(", " + temp_type + ", ") == -1)
                 {
                     itemtype = itemtype + temp_type + ", ";
                 }                

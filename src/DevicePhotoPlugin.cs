@@ -23,7 +23,7 @@ namespace Evvinor.Plugin.DevicePhoto
         {
             DevicePhotoView view = new DevicePhotoView();
             view.DataContext = new DevicePhotoVM(this, connectionMode, storageFolders);
-            view.Unloaded += (sender, e) => view.SaveDeviceMusicSortMember();
+            view.Unloaded += (sender, e) => view.SaveDevicePhotoSortMember();
             return view;
         }
     }

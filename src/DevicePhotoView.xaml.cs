@@ -119,7 +119,7 @@ namespace Evvinor.Plugin.DevicePhoto
 			this.Unloaded += DevicePhotoView_Unloaded;
 		}
 
-		public void SaveDeviceMusicSortMember()
+		public void SaveDevicePhotoSortMember()
 		{
 			if (Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.DevicePhotoSortedItemListTemp == null)
 			{

@@ -211,10 +211,10 @@ namespace Evvinor.Plugin.DevicePhoto
 
 				this.SetBinding(UIUpdateProperty, uiUpdateBinding);
 
-				Binding bingingConTypeBinding = new Binding("UseViewEMemoryType");
-				bingingConTypeBinding.Mode = BindingMode.TwoWay;
+				Binding memoryTypeBinding = new Binding("UseViewEMemoryType");
+				memoryTypeBinding.Mode = BindingMode.TwoWay;
 
-				this.SetBinding(UseViewEMemoryTypeProperty, bingingConTypeBinding);
+				this.SetBinding(UseViewEMemoryTypeProperty, memoryTypeBinding);
 				
 				Binding fileAddFinishBinding = new Binding("AddFileFinished");
 				fileAddFinishBinding.Mode = BindingMode.TwoWay;
@@ -753,18 +753,18 @@ namespace Evvinor.Plugin.DevicePhoto
 				string[] initList = null;
 				if (connType == ConnectionMode.MTP)
 				{
-					string[] initTVList = {
+					string[] initMTPList = {
 							"Res.MNU_FileName",
 							"Res.MNU_Resolution",
 							"Res.MNU_ShootingDate",
 							"Res.MNU_EditDate",
 							"Res.MNU_FileSize"
 					};
-					initList = initTVList;
+					initList = initMTPList;
 				}
 				else
 				{
-					string[] initMovieList = {
+					string[] initImageList = {
 							"Res.MNU_Image",
 							"Res.MNU_FileName",
 							"Res.MNU_Resolution",
@@ -772,7 +772,7 @@ namespace Evvinor.Plugin.DevicePhoto
 							"Res.MNU_EditDate",
 							"Res.MNU_FileSize"
 					};
-					initList = initMovieList;
+					initList = initImageList;
 				}
 
 				foreach (string s in initList)

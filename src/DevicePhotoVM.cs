@@ -45,7 +45,7 @@ namespace Evvinor.Plugin.DevicePhoto
             _plugin = plugin;
             _connMode = connMode;
             _storageFolders = storageFolders;
-            _photoViewType = (ViewType)(byte)Properties.Settings.Default.PhotoListViewType;
+            _photoViewType = (ViewType)Properties.Settings.Default.PhotoListViewType;
             _groupingType = (PhotoGroupingKind)Properties.Settings.Default.PhotoThumbnailType;
 
             ItemsTable = new DataTable();

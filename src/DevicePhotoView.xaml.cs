@@ -223,7 +223,7 @@ namespace Evvinor.Plugin.DevicePhoto
 				
 				GroupingType = (PhotoGroupingKind)Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.PhotoThumbnailType;
 
-				ChangeListType((ViewType)(byte)Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.PhotoListViewType);
+				ChangeListType((ViewType)Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.PhotoListViewType);
 				
 				DevicePhotoVM viewModel = this.DataContext as DevicePhotoVM;
 
@@ -299,7 +299,7 @@ namespace Evvinor.Plugin.DevicePhoto
 			if (viewModel != null && viewModel.ItemsTable != null && viewModel.ItemsTable.DefaultView != null)
 			{			
 				viewModel.ItemsTable.DefaultView.ListChanged -= new ListChangedEventHandler(DefaultView_ListChanged);
-				ChangeListType((ViewType)(byte)Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.PhotoListViewType);
+				ChangeListType((ViewType)Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.PhotoListViewType);
 			}
 		}
 
@@ -445,8 +445,8 @@ namespace Evvinor.Plugin.DevicePhoto
 				{
 					foreach (var grdViewColumn in grdView.Columns)
 					{
-						if ((grdViewColumn as SortableGridViewColumn).Header != null)
-							Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.ColumnHeaderSize.Add((grdViewColumn as SortableGridViewColumn).Width);
+						if (grdViewColumn.Header != null)
+							Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.ColumnHeaderSize.Add(grdViewColumn.Width);
 					}
 				}
 				else
@@ -837,7 +837,6 @@ namespace Evvinor.Plugin.DevicePhoto
 					}
 					else
 					{
-						var _ = grdViewColumn.HeaderTemplate;
 						string strHeaderInfo = grdViewColumn.HeaderInfo;
 
 						if (this.connType != ConnectionMode.MTP)
@@ -867,8 +866,8 @@ namespace Evvinor.Plugin.DevicePhoto
 				{
 					foreach (var grdViewColumn in grdView.Columns)
 					{
-						if ((grdViewColumn as SortableGridViewColumn).Header != null)
-							Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.ColumnHeaderSize.Add((grdViewColumn as SortableGridViewColumn).Width);
+						if (grdViewColumn.Header != null)
+							Evvinor.Plugin.DevicePhoto.Properties.Settings.Default.ColumnHeaderSize.Add(grdViewColumn.Width);
 					}
 				}
 

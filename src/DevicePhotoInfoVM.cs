@@ -171,8 +171,7 @@ namespace Evvinor.Plugin.DevicePhoto
             }
 
             ImageMetadata m;
-            bool _hasMetadata = _plugin.PluginHost.MetadataManager.GetImageMetadata(file, out m);
-            if (_hasMetadata == true)
+            if (_plugin.PluginHost.MetadataManager.GetImageMetadata(file, out m))
             {
                 ShowBasicInfo(m);
                 ShowExifInfo(m);
@@ -214,10 +213,8 @@ namespace Evvinor.Plugin.DevicePhoto
                 }
                 this.DateAdded = metadata.CreateDate.ToString();
 
-                DateTime dateModified = metadata.ModifyDate;
                 this.DateModified = metadata.ModifyDate.ToString();
 
-                DateTime dateAdded = metadata.CreateDate;
                 this.DateAdded = metadata.CreateDate.ToString();
 
                 if (metadata.DatePictured == null)

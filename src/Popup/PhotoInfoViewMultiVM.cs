@@ -19,7 +19,6 @@ namespace Evvinor.Plugin.DevicePhoto.Popup
         {
             IList ilistData = obj as IList;
 
-            long item_count = 0;
             string itemtype = "";
             long itemsize = 0;
             String temp_type;
@@ -34,10 +33,8 @@ namespace Evvinor.Plugin.DevicePhoto.Popup
                 itemsize = itemsize + System.Convert.ToInt64(data["FileSize"].ToString() == "" ? "0" : data["FileSize"].ToString());
             }
 
-            item_count = ilistData.Count;
-            
-            FileCount = string.Format(Res.MNU_TotalCount, item_count);
-            FileType = itemtype.Length >= 2 ? itemtype.Substring(0, itemtype.Length - 2).ToUpperInvariant() : string.Empty;
+            FileCount = string.Format(Res.MNU_TotalCount, ilistData.Count);
+            FileType = itemtype.Length >= 2 ? itemtype.Substring(0, itemtype.Length - 2) : string.Empty;
             FileSize = FileSizeParser(itemsize.ToString());
         }
 

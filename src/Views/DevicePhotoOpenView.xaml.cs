@@ -28,8 +28,8 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         private bool bwheelControll = false;
         private double RealVOffsetRatio = 0;
         private double RealHOffsetRatio = 0;
-        private double bbufferH = 0;
-        private double bbufferV = 0;
+        private double mouseHRatio = 0;
+        private double mouseVRatio = 0;
 
 
 		public DevicePhotoOpenView()
@@ -54,9 +54,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         {
             this.Loaded -= new RoutedEventHandler(DevicePhotoOpenView_Loaded);
 
-            ControlTemplate templete = this.SlidePhotoList.Template;
-            object listScorll = templete.FindName("ui_sliderPoint", this.SlidePhotoList) as object;
-            ui_ListBoxScrollView = listScorll as ScrollViewer;
+            ui_ListBoxScrollView = this.SlidePhotoList.Template.FindName("ui_sliderPoint", this.SlidePhotoList) as ScrollViewer;
 
             
             curImagePanel.SizeChanged += new SizeChangedEventHandler(curImagePanel_SizeChanged);
@@ -64,7 +62,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
             curImage.MouseMove += new MouseEventHandler(curImage_MouseMove);
             curImage.MouseLeftButtonUp += new MouseButtonEventHandler(curImage_MouseLeftButtonUp);
             this.ui_ScrollImageCtr.ScrollChanged += new ScrollChangedEventHandler(ui_ScrollImageCtr_ScrollChanged);
-            pnl_BGColor.SizeChanged += new SizeChangedEventHandler(SlidePhotoList_SizeChanged);
+            pnl_BGColor.SizeChanged += new SizeChangedEventHandler(pnl_BGColor_SizeChanged);
 
         }
 
@@ -110,7 +108,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         /// <summary>
         /// set fit image size
         /// </summary>
-        private void SlidePhotoList_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void pnl_BGColor_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (!bloadImage) return;
             CalcImageInitialize();
@@ -276,7 +274,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         /// </summary>
         private void curImage_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (e.MouseDevice.Captured == (UIElement)curImage)
+            if (e.MouseDevice.Captured == curImage)
             {
                 e.MouseDevice.Capture(null);
                 this.Cursor = Cursors.Arrow;
@@ -286,7 +284,7 @@ namespace Evvinor.Plugin.DevicePhoto.Views
 
         private void curImage_MouseMove(object sender, MouseEventArgs e)
         {
-            if ((e.MouseDevice.Captured == (UIElement)curImage) && (e.LeftButton == MouseButtonState.Pressed))
+            if ((e.MouseDevice.Captured == curImage) && (e.LeftButton == MouseButtonState.Pressed))
             {
                 Point diff = new Point();
                 diff.X = (_imageMouseFirstPoint.X - e.GetPosition(this).X);
@@ -362,9 +360,6 @@ namespace Evvinor.Plugin.DevicePhoto.Views
             }
 
 
-            double x = this.ui_ScrollImageCtr.VerticalOffset;
-            double y = this.ui_ScrollImageCtr.HorizontalOffset;
-
             if (e != null)
             {
                 curMouseValue += (e.Delta / 1200.0) * 5;
@@ -375,18 +370,18 @@ namespace Evvinor.Plugin.DevicePhoto.Views
                 this.curMouseValue = 1;
 
             this.bBeforeimageChange = true;
-            Point temPoint;
-            double curHigrationUnit = 0;
-            double curWidthgrationUnit = 0;
+            Point mousePoint;
+            double curHeightRatio = 0;
+            double curWidthRatio = 0;
 
             if (e != null)
             {
-                temPoint = e.GetPosition(this.curImage);
-                curHigrationUnit = (temPoint.Y / (this.curImage.Height));
-                curWidthgrationUnit = (temPoint.X / (this.curImage.Width));
+                mousePoint = e.GetPosition(this.curImage);
+                curHeightRatio = (mousePoint.Y / (this.curImage.Height));
+                curWidthRatio = (mousePoint.X / (this.curImage.Width));
 
-                this.bbufferH = curWidthgrationUnit;
-                this.bbufferV = curHigrationUnit;
+                this.mouseHRatio = curWidthRatio;
+                this.mouseVRatio = curHeightRatio;
 
             }
             else
@@ -433,10 +428,10 @@ namespace Evvinor.Plugin.DevicePhoto.Views
 
         }
 
-        private void ScrollToPosition(double x,double y)
+        private void ScrollToPosition(double verticalOffset,double horizontalOffset)
         {
-            this.ui_ScrollImageCtr.ScrollToHorizontalOffset(y);
-            this.ui_ScrollImageCtr.ScrollToVerticalOffset(x);
+            this.ui_ScrollImageCtr.ScrollToHorizontalOffset(horizontalOffset);
+            this.ui_ScrollImageCtr.ScrollToVerticalOffset(verticalOffset);
             
         }
 
@@ -455,28 +450,28 @@ namespace Evvinor.Plugin.DevicePhoto.Views
         private void ui_ScrollImageCtr_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             // 마우스 버튼을 눌러 이동할 때는 반응하지 않는다.
-            if ((Mouse.Captured == (UIElement)curImage) && (Mouse.LeftButton == MouseButtonState.Pressed)) return;
+            if ((Mouse.Captured == curImage) && (Mouse.LeftButton == MouseButtonState.Pressed)) return;
 
 
             if (!this.bwheelControll)
             {
 
-                double x = this.ui_ScrollImageCtr.ScrollableHeight;
-                double y = this.ui_ScrollImageCtr.ScrollableWidth;
+                double scrollableHeight = this.ui_ScrollImageCtr.ScrollableHeight;
+                double scrollableWidth = this.ui_ScrollImageCtr.ScrollableWidth;
 
                 if (RealVOffsetRatio > 0 && RealHOffsetRatio > 0)
                     this.ScrollToPosition((this.ui_ScrollImageCtr.ScrollableHeight * RealVOffsetRatio),
                                           this.ui_ScrollImageCtr.ScrollableWidth * RealHOffsetRatio);
-                else this.ScrollToPosition(x / 2, y / 2);
+                else this.ScrollToPosition(scrollableHeight / 2, scrollableWidth / 2);
                 return;
             }
             else
             {
-                double HSize = this.ui_ScrollImageCtr.ScrollableHeight;
-                double VSize = this.ui_ScrollImageCtr.ScrollableWidth;
+                double scrollableHeight = this.ui_ScrollImageCtr.ScrollableHeight;
+                double scrollableWidth = this.ui_ScrollImageCtr.ScrollableWidth;
 
                 if (e != null)
-                    this.ScrollToPosition(HSize * this.bbufferV, VSize * this.bbufferH);
+                    this.ScrollToPosition(scrollableHeight * this.mouseVRatio, scrollableWidth * this.mouseHRatio);
 
 
                 this.bwheelControll = false;

@@ -370,18 +370,12 @@ namespace Evvinor.Plugin.DevicePhoto.Views
                 this.curMouseValue = 1;
 
             this.bBeforeimageChange = true;
-            Point mousePoint;
-            double curHeightRatio = 0;
-            double curWidthRatio = 0;
 
             if (e != null)
             {
-                mousePoint = e.GetPosition(this.curImage);
-                curHeightRatio = (mousePoint.Y / (this.curImage.Height));
-                curWidthRatio = (mousePoint.X / (this.curImage.Width));
-
-                this.mouseHRatio = curWidthRatio;
-                this.mouseVRatio = curHeightRatio;
+                Point mousePoint = e.GetPosition(this.curImage);
+                this.mouseHRatio = (mousePoint.X / (this.curImage.Width));
+                this.mouseVRatio = (mousePoint.Y / (this.curImage.Height));
 
             }
             else
@@ -460,8 +454,8 @@ namespace Evvinor.Plugin.DevicePhoto.Views
                 double scrollableWidth = this.ui_ScrollImageCtr.ScrollableWidth;
 
                 if (RealVOffsetRatio > 0 && RealHOffsetRatio > 0)
-                    this.ScrollToPosition((this.ui_ScrollImageCtr.ScrollableHeight * RealVOffsetRatio),
-                                          this.ui_ScrollImageCtr.ScrollableWidth * RealHOffsetRatio);
+                    this.ScrollToPosition((scrollableHeight * RealVOffsetRatio),
+                                          scrollableWidth * RealHOffsetRatio);
                 else this.ScrollToPosition(scrollableHeight / 2, scrollableWidth / 2);
                 return;
             }

@@ -215,8 +215,6 @@ namespace Evvinor.Plugin.DevicePhoto
 
                 this.DateModified = metadata.ModifyDate.ToString();
 
-                this.DateAdded = metadata.CreateDate.ToString();
-
                 if (metadata.DatePictured == null)
                     this.DatePictured = string.Empty;
                 else
